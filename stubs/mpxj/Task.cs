@@ -13,8 +13,8 @@ namespace net.sf.mpxj
         internal Date actualStart;
         internal Date actualFinish;
         internal double percentComplete;
-        internal Duration duration = new Duration(0, TimeUnit.HOURS);
-        internal Duration work = new Duration(0, TimeUnit.HOURS);
+        internal Duration duration;
+        internal Duration work;
         internal bool milestone;
         internal Priority priority;
         internal TaskMode taskMode;

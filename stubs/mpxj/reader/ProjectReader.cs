@@ -121,7 +121,6 @@ namespace net.sf.mpxj.reader
         private static Task ReadTask(XElement xmlTask, ProjectProperties properties)
         {
             var priority = (int?)xmlTask.Element(NS + "Priority");
-            var minutes = ToMinutes(xmlTask.Element(NS + "Duration"));
             return new Task()
             {
                 name = (string)xmlTask.Element(NS + "Name"),
@@ -131,8 +130,8 @@ namespace net.sf.mpxj.reader
                 actualStart = ToDate(xmlTask.Element(NS + "ActualStart")),
                 actualFinish = ToDate(xmlTask.Element(NS + "ActualFinish")),
                 percentComplete = (double?)xmlTask.Element(NS + "PercentComplete") ?? 0,
-                duration = new Duration(minutes, TimeUnit.MINUTES).ConvertUnits(ToTimeUnit((int?)xmlTask.Element(NS + "DurationFormat") ?? 0), properties),
-                work = new Duration(ToMinutes(xmlTask.Element(NS + "Work")) / 60, TimeUnit.HOURS),
+                duration = ToDuration(xmlTask.Element(NS + "Duration"), ToTimeUnit((int?)xmlTask.Element(NS + "DurationFormat") ?? 0), properties),
+                work = ToDuration(xmlTask.Element(NS + "Work"), TimeUnit.HOURS, properties),
                 milestone = (bool?)xmlTask.Element(NS + "Milestone") ?? false,
                 priority = priority == null ? null : new Priority() { value = priority.Value },
                 taskMode = (bool?)xmlTask.Element(NS + "Manual") == true ? TaskMode.MANUALLY_SCHEDULED : TaskMode.AUTO_SCHEDULED,
@@ -154,9 +153,10 @@ namespace net.sf.mpxj.reader
             }
         }
 
-        private static double ToMinutes(XElement xmlPeriod)
+        private static Duration ToDuration(XElement xmlPeriod, TimeUnit units, ProjectProperties properties)
         {
-            return xmlPeriod == null ? 0 : ((TimeSpan)xmlPeriod).TotalMinutes;
+            var minutes = xmlPeriod == null ? 0 : ((TimeSpan)xmlPeriod).TotalMinutes;
+            return new Duration(minutes, TimeUnit.MINUTES).ConvertUnits(units, properties);
         }
 
         private static Guid ToGuid(XElement xmlGuid)
