@@ -300,10 +300,10 @@ namespace ConsoleApp1
             tmp = CreateAndSetChild(xmlAction, "mg:Complete", node.Complete.ToString());
             tmp = CreateAndSetChild(xmlAction, "mg:DueDate", DateToString(node.DueDate));
             tmp = CreateAndSetChild(xmlAction, "mg:Status", node.Status);
-            tmp = CreateAndSetChild(xmlAction, "mg:Duration", node.Duration.ToString());
+            tmp = CreateAndSetChild(xmlAction, "mg:Duration", node.Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
             AddXmlAttribute(tmp, "Measure", node.DurationMeasure == 1 ? "Days" : "Hours");
-            AddXmlAttribute(tmp, "Base", node.Duration.ToString());
-            tmp = CreateAndSetChild(xmlAction, "mg:Work", node.Work.ToString());
+            AddXmlAttribute(tmp, "Base", node.Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            tmp = CreateAndSetChild(xmlAction, "mg:Work", node.Work.ToString(System.Globalization.CultureInfo.InvariantCulture));
             AddXmlAttribute(tmp, "Measure", node.WorkMeasure == 1 ? "Days" : "Hours");
             tmp = CreateAndSetChild(xmlAction, "mg:Priority", node.Priority.ToString());
             tmp = CreateAndSetChild(xmlAction, "mg:ConstraintType", String.Format("mg:{0}", node.ConstraintType));
@@ -350,7 +350,7 @@ namespace ConsoleApp1
                 var xmlResource = CreateAndSetChild(
                     xmlResources, "mg:IndexOrName",
                     (MapResources.IndexOf(assignment.Resource) + 1).ToString(), false);
-                AddXmlAttribute(xmlResource, "TaskEffort", assignment.Effort.ToString());
+                AddXmlAttribute(xmlResource, "TaskEffort", assignment.Effort.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
         }
 

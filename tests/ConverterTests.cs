@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -28,7 +29,16 @@ namespace ConsoleApp1.Tests
             var output = Path.GetTempFileName();
             var importer = new ProjectImporter();
             importer.Load(DataFile("data/plan.xml"));
-            new XmlOutput(output, DataFile("default.xml")).SaveToFile(importer.Project);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                new XmlOutput(output, DataFile("default.xml")).SaveToFile(importer.Project);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var map = new XmlDocument();
             map.Load(output);
@@ -43,6 +53,9 @@ namespace ConsoleApp1.Tests
             Assert.Equal("2027-01-04T17:00:00", text(survey + "mg:Action/mg:DueDate"));
             Assert.Equal("Days", text(survey + "mg:Action/mg:Duration/@Measure"));
             Assert.Equal("Measure every desk.", text(survey + "mg:Notes/mg:PlainText"));
+            Assert.Equal("7.5", text(survey + "mg:Action/mg:Work"));
+            var prepare = "//mg:Node[@ID='{0A000000-0000-4000-8000-000000000001}']/mg:Properties/";
+            Assert.Equal("1.5 1.5", text(prepare + "mg:Action/mg:Duration") + " " + text(prepare + "mg:Action/mg:Duration/@Base"));
             var movers = "//mg:Node[@ID='{0A000000-0000-4000-8000-000000000003}']/mg:Properties/";
             Assert.Equal("Hours", text(movers + "mg:Action/mg:Duration/@Measure"));
             Assert.Equal("mg:FinishToStart", text(movers + "mg:TaskLinks/mg:Link/@Type"));
