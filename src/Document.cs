@@ -295,21 +295,21 @@ namespace ConsoleApp1
             var xmlAction = GetChildXmlNode(xmlProperties, "mg:Action");
             xmlAction.RemoveAll();
             xmlAction.Attributes.RemoveAll();
-            var tmp = CreateAndSetChild(xmlAction, "mg:StartDate", DateToString(node.StartDate));
-            tmp = CreateAndSetChild(xmlAction, "mg:CompletedDate", DateToString(node.FinishDate));
-            tmp = CreateAndSetChild(xmlAction, "mg:Complete", node.Complete.ToString());
-            tmp = CreateAndSetChild(xmlAction, "mg:DueDate", DateToString(node.DueDate));
-            tmp = CreateAndSetChild(xmlAction, "mg:Status", node.Status);
-            tmp = CreateAndSetChild(xmlAction, "mg:Duration", node.Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            CreateAndSetChild(xmlAction, "mg:StartDate", DateToString(node.StartDate));
+            CreateAndSetChild(xmlAction, "mg:CompletedDate", DateToString(node.FinishDate));
+            CreateAndSetChild(xmlAction, "mg:Complete", node.Complete.ToString());
+            CreateAndSetChild(xmlAction, "mg:DueDate", DateToString(node.DueDate));
+            CreateAndSetChild(xmlAction, "mg:Status", node.Status);
+            var tmp = CreateAndSetChild(xmlAction, "mg:Duration", node.Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
             AddXmlAttribute(tmp, "Measure", node.DurationMeasure == 1 ? "Days" : "Hours");
             AddXmlAttribute(tmp, "Base", node.Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
             tmp = CreateAndSetChild(xmlAction, "mg:Work", node.Work.ToString(System.Globalization.CultureInfo.InvariantCulture));
             AddXmlAttribute(tmp, "Measure", node.WorkMeasure == 1 ? "Days" : "Hours");
-            tmp = CreateAndSetChild(xmlAction, "mg:Priority", node.Priority.ToString());
-            tmp = CreateAndSetChild(xmlAction, "mg:ConstraintType", String.Format("mg:{0}", node.ConstraintType));
+            CreateAndSetChild(xmlAction, "mg:Priority", node.Priority.ToString());
+            CreateAndSetChild(xmlAction, "mg:ConstraintType", String.Format("mg:{0}", node.ConstraintType));
             if (node.ConstraintDate != null)
             {
-                tmp = CreateAndSetChild(xmlAction, "mg:ConstraintDate", DateToString(node.ConstraintDate.Value));
+                CreateAndSetChild(xmlAction, "mg:ConstraintDate", DateToString(node.ConstraintDate.Value));
             }
             AddXmlAttribute(xmlAction, "Milestone", node.IsMileStone.ToString().ToLower());
         }
@@ -360,7 +360,7 @@ namespace ConsoleApp1
             {
                 var xmlNotes = GetChildXmlNode(xmlProperties, "mg:Notes");
                 xmlNotes.RemoveAll();
-                var xmlPlainText = CreateAndSetChild(xmlNotes, "mg:PlainText", node.Notes);
+                CreateAndSetChild(xmlNotes, "mg:PlainText", node.Notes);
             }
         }
 
