@@ -147,8 +147,8 @@ namespace ConsoleApp1
             {
                 return new Tuple<double, int>(duration.getDuration(), 1);
             }
-            var d2 = duration.ConvertUnits(TimeUnit.HOURS, projectProperties);
-            return new Tuple<double, int>(d2.getDuration() < 1 ? 1 : d2.getDuration(), 0);
+            var hours = duration.ConvertUnits(TimeUnit.HOURS, projectProperties);
+            return new Tuple<double, int>(hours.getDuration() < 1 ? 1 : hours.getDuration(), 0);
         }
 
         internal static DateTime? ConvertConstraintDate(net.sf.mpxj.Task task)
@@ -414,10 +414,10 @@ namespace ConsoleApp1
 
         private void SaveMapSettings()
         {
-            var XmlMapSettings = document.SelectSingleNode("/mg:MindMap/mg:Properties/mg:MapSettings", ns);
-            AddXmlAttribute(XmlMapSettings, "AutoAddAction", "true");
+            var xmlMapSettings = document.SelectSingleNode("/mg:MindMap/mg:Properties/mg:MapSettings", ns);
+            AddXmlAttribute(xmlMapSettings, "AutoAddAction", "true");
 
-            var xmlSchedule = GetChildXmlNode(XmlMapSettings, "mg:WorkingSchedule");
+            var xmlSchedule = GetChildXmlNode(xmlMapSettings, "mg:WorkingSchedule");
             CreateAndSetChild(xmlSchedule, "mg:ProjectStartDate", DateToString(Project.StartDate));
             xmlSchedule.Attributes.RemoveNamedItem("Days");
             AddXmlAttribute(xmlSchedule, "Days", Project.WorkingDays);
@@ -461,8 +461,8 @@ namespace ConsoleApp1
             ns = new XmlNamespaceManager(document.NameTable);
             ns.AddNamespace("mg", "http://mindgenius.com/2010/MindMapSchema");
 
-            var XmlNode = this.document.SelectSingleNode("/mg:MindMap/mg:Core", ns);
-            SaveNode(XmlNode, Project.Root);
+            var xmlCore = this.document.SelectSingleNode("/mg:MindMap/mg:Core", ns);
+            SaveNode(xmlCore, Project.Root);
 
             SaveMapSettings();
 
