@@ -459,7 +459,7 @@ namespace ConsoleApp1
             this.Project = project;
             document.Load(templateFilename);
             ns = new XmlNamespaceManager(document.NameTable);
-            ns.AddNamespace("mg", "http://mindgenius.com/2010/MindMapSchema");
+            ns.AddNamespace("mg", NSUri);
 
             var xmlCore = this.document.SelectSingleNode("/mg:MindMap/mg:Core", ns);
             SaveNode(xmlCore, Project.Root);
